@@ -1,0 +1,61 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.NetworkInformation;
+
+namespace UIExecutable
+{
+    class PublicValues
+    {
+        /// <summary>
+        /// Returns true only when the ping reply reports success. Any exception, such as a name
+        /// that cannot be resolved, yields false instead of propagating.
+        /// </summary>
+        public static bool IsInternetAvailable()
+        {
+            try
+            {
+                var myPing = new Ping();
+                String host = "google.com";
+                byte[] buffer = new byte[32];
+                int timeout = 1000;
+                PingOptions pingOptions = new PingOptions();
+                PingReply reply = myPing.Send(host, timeout, buffer, pingOptions);
+                return (reply.Status == IPStatus.Success);
+            }
+            catch (Exception e)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Averages ten timed downloads, each scored as 261 divided by elapsed seconds, so a 0.5 s
+        /// download scores 522. Any failure returns 0, even after earlier samples succeeded.
+        /// </summary>
+        public static double GetSpeedInternet()
+        {
+            double per = 0;
+            try
+            {
+                Double[] L_Double_Speed = new Double[10];
+                for (int i = 0; i < 10; i++)
+                {
+                    int L_Int_Speed = 261;
+                    WebClient Client = new WebClient();
+                    DateTime StartTime = DateTime.Now;
+                    Client.DownloadFile("http://ajax.googleapis.com/ajax/libs/jquery/1.8.3/jquery.js", System.IO.Path.GetTempFileName());
+                    DateTime EndTime = DateTime.Now;
+                    L_Double_Speed[i] = Math.Round((Double)L_Int_Speed / (EndTime - StartTime).TotalSeconds); //calculate kilobytes per second
+                }
+                per = L_Double_Speed.Average();
+                return per;
+            }
+            catch (Exception e)
+            {
+                return per;
+            }
+
+        }
+    }
+}
