@@ -13,7 +13,7 @@ namespace CSVPhone
         private long nbRow;
 
         /// <summary>
-        /// Since AddCol requires nbCol &lt; MaxCol, the top usable index is 999.
+        /// Slot 0 is reserved and AddCol stops at MaxCol - 1, so the top usable index is 999.
         /// </summary>
         private string[] ColPrintTitle = new string[MaxCol];
         private long[] ColPrintOrder = new long[MaxCol];
@@ -78,7 +78,7 @@ namespace CSVPhone
             // slots are used.
             if (R == -1)
             {
-                if (nbCol < MaxCol)
+                if (nbCol < MaxCol - 1)
                 {
                     ++nbCol;
                     // The name must be stored first. SetColDefaultValue calls AddCol again, and

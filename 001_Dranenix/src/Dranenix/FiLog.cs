@@ -43,6 +43,10 @@ namespace Dranenix
             if(level > 0)
                 System.Windows.Forms.MessageBox.Show(message);
         }
+        public void Message(string message, AVpCommon.Logger.ShowType showType)
+        {
+            Message(message, (int)showType);
+        }
         public void Message(Exception ex, int level = 0)
         {
             Random r = new Random();
