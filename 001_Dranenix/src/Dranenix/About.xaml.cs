@@ -17,8 +17,7 @@ namespace Dranenix
             InitializeComponent();
             this.lblProduit.Content = AssemblyTitle;
             this.lblVersion.Content = String.Format("Version {0}", AssemblyVersion);
-            // Both version labels show this assembly's version.
-            this.lblVersionDownloader.Content = String.Format("Version downloader {0}", AssemblyVersion);
+            this.lblVersionDownloader.Content = String.Format("Version downloader {0}", AssemblyName.GetAssemblyName(FiPublicValues.sPathFiDonwloader).Version);
         }
 
         public string AssemblyTitle

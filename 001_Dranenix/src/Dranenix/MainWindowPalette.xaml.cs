@@ -633,6 +633,7 @@ namespace Dranenix
             timer_InitialHide = new System.Windows.Threading.DispatcherTimer();
             timer_InitialHide.Interval = TimeSpan.FromMilliseconds(1);
             timer_InitialHide.Tick += new EventHandler(timer_InitialHide_Tick);
+            timer_InitialHide.Start();
 
             // Timer du SABrowser
             timer_SABrowser = new System.Windows.Threading.DispatcherTimer();

@@ -54,6 +54,8 @@ namespace Dranenix.GarmeRen
                 ExternalEvent externalEventSA = ExternalEvent.Create(eventHandlerSAPannel);
 
                 _cachedUiCtrApp = application;
+                // Show et Hide de la palette passent par elle.
+                FiPublicValues.m_Application = application;
 
                 // Subscribed before the pane is registered; every view change updates the cached
                 // document and application.
@@ -74,6 +76,20 @@ namespace Dranenix.GarmeRen
                 _cachedUiCtrApp.RegisterDockablePane(_cachedPaneId, "Select Air - BRANDCO", _cachedDefaultMainPage);
 
                 FiPublicValues.myFiLoger.Message("Registrable dock panel SA=" + _cachedPaneId.Guid.ToString(), 0);
+
+                // Le navigateur Dranenix, construit comme la palette avec l'évènement externe et son gestionnaire.
+                MainWindowDranenix dranenixPage = new MainWindowDranenix(externalEventSA, eventHandlerSAPannel);
+                _cachedUiCtrApp.RegisterDockablePane(new DockablePaneId(FiPublicValues.DranenixGuid), "Dranenix", dranenixPage);
+
+                FiPublicValues.myFiLoger.Message("Registrable dock panel Dranenix=" + FiPublicValues.DranenixGuid.ToString(), 0);
+
+                // Onglet Ventalis : un panneau et ses trois boutons.
+                string sPathDll = System.Reflection.Assembly.GetExecutingAssembly().Location;
+                _cachedUiCtrApp.CreateRibbonTab("Ventalis");
+                RibbonPanel ribbonPanel = _cachedUiCtrApp.CreateRibbonPanel("Ventalis", "Ventalis");
+                FiPublicValues.AddPushButton(ribbonPanel, "SelectAir", "Select Air", sPathDll, "Dranenix.GarmeRen.SelectAir", "SelectAir.png", "Affiche la palette Select Air");
+                FiPublicValues.AddPushButton(ribbonPanel, "Dranenix", "Dranenix", sPathDll, "Dranenix.GarmeRen.PanneauDranenix", "Dranenix.png", "Affiche le navigateur Dranenix");
+                FiPublicValues.AddPushButton(ribbonPanel, "About", "A propos", sPathDll, "Dranenix.GarmeRen.About", "About.png");
 
                 return Result.Succeeded;
             }
