@@ -40,7 +40,12 @@ namespace UIExecutable
 
         private void Button_Click_1(object sender, RoutedEventArgs e)
         {
-            Process downloadProc = System.Diagnostics.Process.Start(@"C:\Users\Cyverel\AppData\Roaming\Autodesk\Revit\Addins\2018\FiDownloader.exe", "http://notices-produits.fr/permalink/documents_6d17f080-8c46-4976-869e-d57baadf767b/0q9wayin8ujwo4yk1s6kjzd5ih");
+            // Sans fichier cookie FiDownloader sort avec le code 20 : on l'écrit vide, comme
+            // Composant.DownloadAndInsert avant son téléchargement.
+            System.IO.StreamWriter writeCookie = new System.IO.StreamWriter(PublicValues.sPathCookieFile);
+            writeCookie.Write(""); writeCookie.Close();
+
+            Process downloadProc = System.Diagnostics.Process.Start(PublicValues.sPathFiDonwloader, "http://notices-produits.fr/permalink/documents_6d17f080-8c46-4976-869e-d57baadf767b/0q9wayin8ujwo4yk1s6kjzd5ih");
 
             downloadProc.WaitForExit();
             System.Windows.Forms.MessageBox.Show(downloadProc.ExitCode.ToString());
@@ -99,10 +104,10 @@ namespace UIExecutable
                 System.Windows.Forms.MessageBox.Show(cc);
                 // The file is overwritten for each link and written before the downloader starts.
                 // It is left empty when no cookies were returned.
-                System.IO.StreamWriter writeCookie = new System.IO.StreamWriter(@"c:\temp\cc.txt");
+                System.IO.StreamWriter writeCookie = new System.IO.StreamWriter(PublicValues.sPathCookieFile);
                 writeCookie.Write(cc); writeCookie.Close();
 
-                Process extProc = System.Diagnostics.Process.Start(@"C:\Users\Cyverel\AppData\Roaming\Autodesk\Revit\Addins\2018\FiDownloader.exe", QuoteArgument(url));
+                Process extProc = System.Diagnostics.Process.Start(PublicValues.sPathFiDonwloader, QuoteArgument(url));
 
                 // This blocks the UI thread until the downloader exits.
                 extProc.WaitForExit(); // Waits here for the process to exit.

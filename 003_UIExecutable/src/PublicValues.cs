@@ -8,6 +8,15 @@ namespace UIExecutable
     class PublicValues
     {
         /// <summary>
+        /// FiDownloader y lit les cookies qu'il envoie avec le téléchargement.
+        /// </summary>
+        internal static string sPathCookieFile = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "FiCookie");
+        /// <summary>
+        /// La compilation place FiDownloader.exe à côté de UIExecutable.exe.
+        /// </summary>
+        internal static string sPathFiDonwloader = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "FiDownloader.exe");
+
+        /// <summary>
         /// Returns true only when the ping reply reports success. Any exception, such as a name
         /// that cannot be resolved, yields false instead of propagating.
         /// </summary>
