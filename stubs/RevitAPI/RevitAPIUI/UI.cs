@@ -53,7 +53,7 @@ namespace Autodesk.Revit.UI
 
         internal IExternalEventHandler Handler { get; }
 
-        public bool IsPending { get; private set; }
+        internal bool IsPending { get; private set; }
 
         public static ExternalEvent Create(IExternalEventHandler handler)
         {
@@ -174,31 +174,26 @@ namespace Autodesk.Revit.UI
 
     public class DockablePane
     {
-        private bool m_Shown = true;
-
         internal DockablePane(DockablePaneId id, string title)
         {
             Id = id;
             Title = title;
         }
 
-        public DockablePaneId Id { get; }
+        internal DockablePaneId Id { get; }
 
-        public string Title { get; }
+        internal string Title { get; }
 
-        public bool IsShown()
-        {
-            return m_Shown;
-        }
+        internal bool IsShown { get; private set; } = true;
 
         public void Show()
         {
-            m_Shown = true;
+            IsShown = true;
         }
 
         public void Hide()
         {
-            m_Shown = false;
+            IsShown = false;
         }
     }
 
@@ -243,19 +238,14 @@ namespace Autodesk.Revit.UI
 
     public class RibbonPanel
     {
-        private readonly List<RibbonItem> m_Items = new List<RibbonItem>();
+        internal readonly List<RibbonItem> m_Items = new List<RibbonItem>();
 
         internal RibbonPanel(string name)
         {
             Name = name;
         }
 
-        public string Name { get; }
-
-        public IList<RibbonItem> GetItems()
-        {
-            return new List<RibbonItem>(m_Items);
-        }
+        internal string Name { get; }
 
         public RibbonItem AddItem(RibbonItemData itemData)
         {
@@ -272,7 +262,7 @@ namespace Autodesk.Revit.UI
             Name = name;
         }
 
-        public string Name { get; }
+        internal string Name { get; }
     }
 
     public class PushButtonData : RibbonItemData
@@ -285,11 +275,11 @@ namespace Autodesk.Revit.UI
             ClassName = className;
         }
 
-        public string Text { get; }
+        internal string Text { get; }
 
-        public string AssemblyName { get; }
+        internal string AssemblyName { get; }
 
-        public string ClassName { get; }
+        internal string ClassName { get; }
     }
 
     public abstract class RibbonItem
@@ -307,7 +297,7 @@ namespace Autodesk.Revit.UI
         }
 
         /// <summary>The name, text and command class that the button was made from.</summary>
-        public PushButtonData Data { get; }
+        internal PushButtonData Data { get; }
 
         public ImageSource LargeImage
         {
@@ -315,7 +305,7 @@ namespace Autodesk.Revit.UI
             set { m_LargeImage = value; }
         }
 
-        public ContextualHelp ContextualHelp { get; private set; }
+        internal ContextualHelp ContextualHelp { get; private set; }
 
         public void SetContextualHelp(ContextualHelp contextualHelp)
         {
@@ -336,9 +326,9 @@ namespace Autodesk.Revit.UI
             HelpPath = helpPath;
         }
 
-        public ContextualHelpType HelpType { get; }
+        internal ContextualHelpType HelpType { get; }
 
-        public string HelpPath { get; }
+        internal string HelpPath { get; }
     }
 
     /// <summary>Writes its text to the console instead of showing a dialog.</summary>
