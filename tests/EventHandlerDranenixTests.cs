@@ -90,9 +90,15 @@ namespace Dranenix.Tests
                 Func<double, string, ForgeTypeId, double> cnv = (v, u, t) => (double)convert.Invoke(handler, new object[] { v, u, t });
 
                 // Les deux séparateurs décimaux sont acceptés ; %, espaces retirés ; illisible = 0.
-                Assert.Equal(12.5, val("12.5 %"));
-                Assert.Equal(1200.25, val("1 200,25"));
-                Assert.Equal(0.0, val("n/a"));
+                // Aussi là où le point est le séparateur décimal.
+                foreach (string culture in new[] { "fr-FR", "en-US" })
+                {
+                    Thread.CurrentThread.CurrentCulture = new CultureInfo(culture);
+                    Assert.Equal(12.5, val("12.5 %"));
+                    Assert.Equal(1200.25, val("1 200,25"));
+                    Assert.Equal(0.0, val("n/a"));
+                }
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("fr-FR");
 
                 Assert.Equal(3 / 0.3048, cnv(3, "m", null), 9);
                 Assert.Equal(360 / 101.940647731, cnv(360, "M3/h", null), 9);

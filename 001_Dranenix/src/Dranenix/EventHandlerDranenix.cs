@@ -764,9 +764,10 @@ namespace Dranenix
 
         /// <summary>
         /// Parses number text in the current culture and accepts either decimal separator. The
-        /// probe on "0,5" decides which separator the culture accepts, and the other one is
-        /// rewritten to it. Percent signs and spaces are removed, not interpreted. Under a
-        /// comma-decimal culture, "12.5 %" becomes "12,5" and yields 12.5, and "1 200" yields 1200.
+        /// probe on "0,5" decides which separator the culture accepts (the comma only where it reads
+        /// as 0.5, not as a group separator), and the other one is rewritten to it. Percent signs
+        /// and spaces are removed, not interpreted. Under a comma-decimal culture, "12.5 %" becomes
+        /// "12,5" and yields 12.5, and "1 200" yields 1200.
         /// Text that still fails to parse yields 0.0, so an invalid value cannot be told apart from
         /// zero.
         /// </summary>
@@ -787,7 +788,7 @@ namespace Dranenix
                 by = 0.0;
             }
 
-            if (by > 0)
+            if (by == 0.5)
             {
                 // replace "." by ","
                 valF = valF.Replace(".", ",");
