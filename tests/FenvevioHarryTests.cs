@@ -46,6 +46,57 @@ namespace Dranenix.Tests
             File.Delete(sPath);
         }
 
+        /// <summary>
+        /// Un nom de colonne répété dans l'en-tête : chaque champ va sous le nom de son en-tête.
+        /// </summary>
+        [Fact]
+        public void ReadTSF_EnTeteRepete_ChampsSousLeurNom()
+        {
+            string sPath = Ecrire("ID\tName\tID\tGUID\tDefault Unit", "SA001\tDebit\tSA001\tg-1\tm3/h");
+            fenvevioHarry table = new fenvevioHarry();
+
+            Assert.True(table.ReadTSF(sPath));
+
+            Assert.Equal(4, table.GetnbCol());
+            Assert.Equal("g-1", table.GetValue("GUID", 1));
+            Assert.Equal("m3/h", table.GetValue("Default Unit", 1));
+            File.Delete(sPath);
+        }
+
+        /// <summary>
+        /// Un fichier vide donne faux, et le fichier n'est pas laissé ouvert.
+        /// </summary>
+        [Fact]
+        public void ReadTSF_FichierVide_FauxEtFichierFerme()
+        {
+            string sPath = Ecrire();
+            fenvevioHarry table = new fenvevioHarry();
+
+            Assert.False(table.ReadTSF(sPath));
+
+            using (new FileStream(sPath, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
+            File.Delete(sPath);
+        }
+
+        /// <summary>
+        /// Une colonne ajoutée après des lignes donne sa valeur par défaut aux lignes existantes.
+        /// </summary>
+        [Fact]
+        public void AddCol_ApresDesLignes_LignesExistantesALaValeurParDefaut()
+        {
+            fenvevioHarry table = new fenvevioHarry();
+            table.AddCol("ID");
+            table.AddRow(2);
+
+            table.AddCol("Unit", "m");
+
+            Assert.Equal("m", table.GetValue("Unit", 2));
+            Assert.True(table.SetValue("Unit", 1, "kW"));
+            Assert.Equal("kW", table.GetValue("Unit", 1));
+            Assert.Equal(3, table.AddRow(1));
+            Assert.Equal("m", table.GetValue("Unit", 3));
+        }
+
         [Fact]
         public void ReadTSF_FichierAbsent_Faux()
         {

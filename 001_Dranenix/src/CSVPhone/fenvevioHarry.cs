@@ -86,7 +86,8 @@ namespace CSVPhone
                     ColFieldName[nbCol] = inColFieldName;
 
                     SetColDefaultValue(inColFieldName, inColDefaultValue);
-                    ValuesL[nbCol] = new List<string>();
+                    // Rows already in the table get the new column's default.
+                    ValuesL[nbCol] = new List<string>(System.Linq.Enumerable.Repeat(inColDefaultValue, (int)GetnbRow()));
 
                     R = nbCol;
                 }
@@ -204,38 +205,46 @@ namespace CSVPhone
                 R = false;
             }
 
-            if (sr != null && !sr.EndOfStream)
+            // The reader is closed however the reading ends, an empty file included.
+            try
             {
-                Ligne = sr.ReadLine();
-                LaLecture = Ligne.Split(SepTSF);
-
-                foreach (string i in LaLecture)
-                {
-                    // Each trimmed header field becomes a column. A repeated name reuses the
-                    // earlier column.
-                    AddCol(i.Trim());
-                }
-                while (!sr.EndOfStream)
+                if (sr != null && !sr.EndOfStream)
                 {
                     Ligne = sr.ReadLine();
-                    LaLecture = Ligne.Split(SepTSF);
+                    string[] Entete = Ligne.Split(SepTSF);
 
-                    int j = 0;
-                    AddRow(1);
-                    // Cells are filled by position into the row just added. Fields past the last
-                    // column get the name "*NULL*" and are dropped. Missing fields keep the column
-                    // default.
-                    foreach (string i in LaLecture)
+                    foreach (string i in Entete)
                     {
-                        ++j;
-                        SetValue(GetColFieldNameByIndex(j), GetnbRow(), i);
+                        // Each trimmed header field becomes a column. A repeated name reuses the
+                        // earlier column.
+                        AddCol(i.Trim());
+                    }
+                    while (!sr.EndOfStream)
+                    {
+                        Ligne = sr.ReadLine();
+                        LaLecture = Ligne.Split(SepTSF);
+
+                        int j = 0;
+                        AddRow(1);
+                        // Cells are filled into the row just added, each under the name of the
+                        // header field at its position, so a repeated name writes its earlier
+                        // column. Fields past the header get the name "*NULL*" and are dropped.
+                        // Missing fields keep the column default.
+                        foreach (string i in LaLecture)
+                        {
+                            ++j;
+                            SetValue(j <= Entete.Length ? Entete[j - 1].Trim() : "*NULL*", GetnbRow(), i);
+                        }
                     }
                 }
-                sr.Close();
+                else
+                {
+                    R = false;
+                }
             }
-            else
+            finally
             {
-                R = false;
+                if (sr != null) { sr.Close(); }
             }
 
             return R;
