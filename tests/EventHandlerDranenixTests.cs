@@ -72,6 +72,46 @@ namespace Dranenix.Tests
         }
 
         /// <summary>
+        /// Un descripteur sans RFA ni liste de paramètres : rien n'est chargé ni renseigné.
+        /// </summary>
+        [Fact]
+        public void Execute_SansRfaNiXml_NeFaitRien()
+        {
+            Document doc = new Document();
+            File.WriteAllLines(FiPublicValues.sPathResultFile, new[] { "", "", "" });
+
+            new EventHandlerDranenix().Execute(new UIApplication(new UIDocument(doc)));
+
+            Assert.Empty(new FilteredElementCollector(doc).OfClass(typeof(Family)));
+        }
+
+        /// <summary>
+        /// Un paramètre d'occurrence de type Nombre garde sa valeur, même avec une unité de
+        /// longueur, comme dans la famille.
+        /// </summary>
+        [Fact]
+        public void SetParameterValue_OccurrenceDeTypeNombre_NonConvertie()
+        {
+            Document doc = new Document();
+            Inserer(doc, "");
+            FamilyInstance instance = (FamilyInstance)new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Single();
+            doc.Application.SharedParametersFilename = Path.Combine(sPathDossier, "partages.txt");
+            File.WriteAllLines(doc.Application.SharedParametersFilename, new[] {
+                "GROUP\t1\tDonnees",
+                "PARAM\t2f1c6b1e-3a4d-4e5f-9a0b-1c2d3e4f5a6b\tCoefficient\tNUMBER\t\t1\t1\t" });
+            ExternalDefinition definition = (ExternalDefinition)doc.Application.OpenSharedParameterFile().Groups.Single().Definitions.Single();
+            Document familyDocument = doc.EditFamily(instance.Symbol.Family);
+            familyDocument.FamilyManager.AddParameter(definition, BuiltInParameterGroup.PG_DATA, true);
+            familyDocument.LoadFamily(doc, new FamilyOption());
+            MethodInfo setValue = typeof(EventHandlerDranenix).GetMethod("SetParameterValue", BindingFlags.NonPublic | BindingFlags.Instance,
+                null, new[] { typeof(Document), typeof(Element), typeof(string), typeof(string), typeof(string), typeof(bool) }, null);
+
+            Assert.True((bool)setValue.Invoke(new EventHandlerDranenix(), new object[] { doc, instance, "Coefficient", "3", "m", false }));
+
+            Assert.Equal(3.0.ToString(), instance.Parameters.Single().AsValueString());
+        }
+
+        /// <summary>
         /// rVal et ConvertToRevitUnit, sur lesquels repose l'écriture des paramètres, atteints par
         /// réflexion puisque SetDataFamily nomme des types WPF.
         /// </summary>

@@ -62,7 +62,7 @@ namespace Dranenix
             // load family and prompt to place insteance
             if (sPathFile != "")
                 LoadAndSetFamily(sPathFile, sType, xmlDataFile);
-            else
+            else if (xmlDataFile != "")
                 SetDataFamily(sPathFile, sType, xmlDataFile);
         }
 
@@ -554,125 +554,130 @@ namespace Dranenix
                     return false;
                 }
 
-                // The FamilyParameter must be a document parameter of a Family Document
-                Document familyDocument = document.EditFamily(family);
-                string strGUID = "";
-                ExternalDefinition externalDefinition = null;
-                FamilyParameter fPara = null;
-
-                // EditFamily returns a separate family document. Parameters are added inside that
-                // document's own transaction and reach the project only when the family is loaded
-                // back below.
-                if (familyDocument != null && familyDocument.IsFamilyDocument)
+                // The user's setting is put back in finally, also when EditFamily or LoadFamily
+                // throws.
+                try
                 {
-                    FamilyManager mgr = familyDocument.FamilyManager;
-                    using (Transaction tx = new Transaction(familyDocument, "Create params"))
+                    // The FamilyParameter must be a document parameter of a Family Document
+                    Document familyDocument = document.EditFamily(family);
+                    string strGUID = "";
+                    ExternalDefinition externalDefinition = null;
+                    FamilyParameter fPara = null;
+
+                    // EditFamily returns a separate family document. Parameters are added inside that
+                    // document's own transaction and reach the project only when the family is loaded
+                    // back below.
+                    if (familyDocument != null && familyDocument.IsFamilyDocument)
                     {
-                        string sErrors = "";
-                        try
+                        FamilyManager mgr = familyDocument.FamilyManager;
+                        using (Transaction tx = new Transaction(familyDocument, "Create params"))
                         {
-                            tx.Start();
-
-
-                            // Lancer AddParameter pour chaque élément de la liste
-                            foreach (SharedParameter sp in inSharedParameterList)
+                            string sErrors = "";
+                            try
                             {
-                                // This is checked against the project element, not the family
-                                // document, so parameters already present are not added a second
-                                // time.
-                                if (!IsParameterExists(document, element, sp.GUID)
-                                    && !IsParameterExists(document, element, sp.Name)
-                                    )
-                                {
-                                    strGUID = sp.GUID.Trim().ToUpper();
-                                    externalDefinition = null;
+                                tx.Start();
 
-                                    // break leaves only the inner loop, so the search goes on
-                                    // through later groups and the last matching definition is
-                                    // kept.
-                                    foreach (DefinitionGroup dg in definitionFile.Groups)
+
+                                // Lancer AddParameter pour chaque élément de la liste
+                                foreach (SharedParameter sp in inSharedParameterList)
+                                {
+                                    // This is checked against the project element, not the family
+                                    // document, so parameters already present are not added a second
+                                    // time.
+                                    if (!IsParameterExists(document, element, sp.GUID)
+                                        && !IsParameterExists(document, element, sp.Name)
+                                        )
                                     {
-                                        foreach (ExternalDefinition ed in dg.Definitions)
+                                        strGUID = sp.GUID.Trim().ToUpper();
+                                        externalDefinition = null;
+
+                                        // break leaves only the inner loop, so the search goes on
+                                        // through later groups and the last matching definition is
+                                        // kept.
+                                        foreach (DefinitionGroup dg in definitionFile.Groups)
                                         {
-                                            if (ed.GUID.ToString().Trim().ToUpper() == strGUID)
+                                            foreach (ExternalDefinition ed in dg.Definitions)
                                             {
-                                                externalDefinition = ed;
-                                                break;
+                                                if (ed.GUID.ToString().Trim().ToUpper() == strGUID)
+                                                {
+                                                    externalDefinition = ed;
+                                                    break;
+                                                }
                                             }
                                         }
-                                    }
 
-                                    if (externalDefinition != null)
-                                    {
-                                        nNbParamAjoutes += 1;
-                                        // An exception from AddParameter, or from anything else in
-                                        // this loop, rolls back every parameter added so far to
-                                        // this family.
-                                        fPara = mgr.AddParameter(externalDefinition, sp.BuiltInPannelGroup, sp.isInstance);
+                                        if (externalDefinition != null)
+                                        {
+                                            nNbParamAjoutes += 1;
+                                            // An exception from AddParameter, or from anything else in
+                                            // this loop, rolls back every parameter added so far to
+                                            // this family.
+                                            fPara = mgr.AddParameter(externalDefinition, sp.BuiltInPannelGroup, sp.isInstance);
 
-                                        // A unit in the reference list takes precedence. The XML
-                                        // unit is used only when that column is empty.
-                                        string unit = sp.DefaulUnit;
-                                        if (unit == "") { unit = sp.Unit; }
-                                        if (!SetParameterValue(mgr, fPara, sp.DefaultValue, unit))
+                                            // A unit in the reference list takes precedence. The XML
+                                            // unit is used only when that column is empty.
+                                            string unit = sp.DefaulUnit;
+                                            if (unit == "") { unit = sp.Unit; }
+                                            if (!SetParameterValue(mgr, fPara, sp.DefaultValue, unit))
+                                            {
+                                                isDone = false;
+                                                sErrors += "Impossible de renseigner la valeur par défaut du paramètre suivant :" +
+                                                    "\nName = " + sp.Name +
+                                                    "\nGUID = " + sp.GUID +
+                                                    "\nDefaultValue = " + sp.DefaultValue +
+                                                    "\nUnit = " + unit + "\n\n";
+                                            }
+
+                                        }
+                                        else
                                         {
                                             isDone = false;
-                                            sErrors += "Impossible de renseigner la valeur par défaut du paramètre suivant :" +
+                                            sErrors += "Impossible de trouver paramètre dans le fichier de paramètre partagés :" +
+                                                "\nFilename = " + definitionFile.Filename +
                                                 "\nName = " + sp.Name +
-                                                "\nGUID = " + sp.GUID +
-                                                "\nDefaultValue = " + sp.DefaultValue +
-                                                "\nUnit = " + unit + "\n\n";
+                                                "\nGUID = " + sp.GUID + "\n\n";
                                         }
+                                    }
 
-                                    }
-                                    else
-                                    {
-                                        isDone = false;
-                                        sErrors += "Impossible de trouver paramètre dans le fichier de paramètre partagés :" +
-                                            "\nFilename = " + definitionFile.Filename +
-                                            "\nName = " + sp.Name +
-                                            "\nGUID = " + sp.GUID + "\n\n";
-                                    }
                                 }
 
+                                // isDone stays false when a definition or a default value failed.
+                                tx.Commit();
+                            }
+                            catch (Exception exp)
+                            {
+                                tx.RollBack();
+                                isDone = false;
+
+                                FiPublicValues.myFiLoger.Message(exp, 1);
                             }
 
-                            tx.Commit();
-                            isDone = true;
-                        }
-                        catch (Exception exp)
-                        {
-                            tx.RollBack();
-                            isDone = false;
-
-                            FiPublicValues.myFiLoger.Message(exp, 1);
+                            if (sErrors != "")
+                            {
+                                FiPublicValues.myFiLoger.Message(sErrors, 1);
+                            }
                         }
 
-                        if (sErrors != "")
-                        {
-                            FiPublicValues.myFiLoger.Message(sErrors, 1);
-                        }
+
+                        // This runs even after a rollback, so the project receives the family
+                        // document's current state. LoadFamily consults the FamilyOption argument when
+                        // the family already exists in the project. Close(false) discards the family
+                        // document without saving it to disk.
+                        familyDocument.LoadFamily(document, new FamilyOption());
+                        familyDocument.Close(false);
+
                     }
+                    else
+                    {
+                        isDone = false;
 
-
-                    // This runs even after a rollback, so the project receives the family
-                    // document's current state. LoadFamily consults the FamilyOption argument when
-                    // the family already exists in the project. Close(false) discards the family
-                    // document without saving it to disk.
-                    familyDocument.LoadFamily(document, new FamilyOption());
-                    familyDocument.Close(false);
-
+                        FiPublicValues.myFiLoger.Message("Impossible d'étiter la famille pour ajouter les paramètres", 1);
+                    }
                 }
-                else
+                finally
                 {
-                    isDone = false;
-
-                    FiPublicValues.myFiLoger.Message("Impossible d'étiter la famille pour ajouter les paramètres", 1);
+                    document.Application.SharedParametersFilename = originalParameterFilePath;
                 }
-
-
-
-                document.Application.SharedParametersFilename = originalParameterFilePath;
             }
 
             if (System.Windows.Input.Keyboard.IsKeyDown(System.Windows.Input.Key.LeftCtrl) | System.Windows.Input.Keyboard.IsKeyDown(System.Windows.Input.Key.RightCtrl))
@@ -1146,9 +1151,7 @@ namespace Dranenix
                             dVal = rVal(inValue);
                             if (inUnit != "")
                             {
-                                // No spec is passed, so the default Area applies and the unit
-                                // label alone decides the scaling, even for Number parameters.
-                                dVal = ConvertToRevitUnit(dVal, inUnit);
+                                dVal = ConvertToRevitUnit(dVal, inUnit, parameter.Definition.GetDataType());
                             }
 
 
