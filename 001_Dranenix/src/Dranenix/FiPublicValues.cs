@@ -199,18 +199,24 @@ namespace Dranenix
             return new PushButtonData(sId, sName, sPathDLL, sSpaceName);
         }
 
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         /// <summary>
         /// Copies the GDI+ image into a Bitmap, then builds a WPF BitmapSource from its GDI handle
-        /// for the ribbon.
+        /// for the ribbon. The handle and the Bitmap are released once the BitmapSource is built.
         /// </summary>
         public static ImageSource ConvertImageToImageSource(System.Drawing.Image imageIcon)
         {
             System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(imageIcon);
+            IntPtr hBitmap = bitmap.GetHbitmap();
             ImageSource imageIconSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-                bitmap.GetHbitmap(),
+                hBitmap,
                 IntPtr.Zero,
                 System.Windows.Int32Rect.Empty,
                 BitmapSizeOptions.FromEmptyOptions());
+            DeleteObject(hBitmap);
+            bitmap.Dispose();
             return imageIconSource;
         }
     }

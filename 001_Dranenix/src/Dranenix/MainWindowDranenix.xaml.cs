@@ -135,9 +135,12 @@ namespace Dranenix
 
                 e.Cancel = true;
 
-                StringBuilder cookieData = new StringBuilder((int)datasize);
+                // The call writes the cookie length back into size, so datasize itself is left
+                // as the buffer size for the next link.
+                uint size = datasize;
+                StringBuilder cookieData = new StringBuilder((int)size);
 
-                if (InternetGetCookieEx(url, null, cookieData, ref datasize, INTERNET_COOKIE_HTTPONLY, IntPtr.Zero) && cookieData.Length > 0)
+                if (InternetGetCookieEx(url, null, cookieData, ref size, INTERNET_COOKIE_HTTPONLY, IntPtr.Zero) && cookieData.Length > 0)
                 {
                     cc = cookieData.ToString();
                 }
@@ -153,6 +156,7 @@ namespace Dranenix
                 Process process = Process.Start(FiPublicValues.sPathFiDonwloader, "\"" + url.Replace("\"", "%22") + "\"");
                 process.WaitForExit();
                 int resultat = process.ExitCode;
+                process.Close();
 
                 if (resultat == 100)
                 {

@@ -60,12 +60,12 @@ namespace Dranenix
         }
 
         /// <summary>
-        /// ExternalWB is cleared once an exited browser has been handled, so only a browser still
-        /// tracked here is killed.
+        /// ExternalWB is cleared once an exited browser has been handled or its launch failed, and
+        /// a browser that has exited meanwhile is not killed.
         /// </summary>
         ~MainWindowPaletteSA()
         {
-            if (ExternalWB != null)
+            if (ExternalWB != null && !ExternalWB.HasExited)
             {
                 ExternalWB.Kill();
             }
@@ -110,20 +110,21 @@ namespace Dranenix
                 files = di.GetFiles("*.*", SearchOption.TopDirectoryOnly);
 
                 // Copie des fichhier du content.
-                try
+                foreach (FileInfo fi in files)
                 {
-                    foreach (FileInfo fi in files)
+                    string fiName = fi.FullName;
+                    string targetFiName = Path.Combine(Path.GetTempPath(), Path.GetFileName(fiName));
+                    // The target is recorded before copying, so it is listed for deletion even
+                    // if the copy fails. A file that cannot be copied is skipped, and the others
+                    // are still copied.
+                    FiPublicValues.PathToDelete.Add(targetFiName);
+                    try
                     {
-                        string fiName = fi.FullName;
-                        string targetFiName = Path.Combine(Path.GetTempPath(), Path.GetFileName(fiName));
-                        // The target is recorded before copying, so it is listed for deletion even
-                        // if the copy fails.
-                        FiPublicValues.PathToDelete.Add(targetFiName);
                         File.Copy(fiName, targetFiName, true);
                     }
-                }
-                catch
-                {
+                    catch
+                    {
+                    }
                 }
 
                 string sPathResult;
@@ -157,18 +158,18 @@ namespace Dranenix
                     files = null;
                     files = di.GetFiles("*.*", SearchOption.AllDirectories);
 
-                    try
+                    foreach (FileInfo fi in files)
                     {
-                        foreach (FileInfo fi in files)
+                        string fiName = fi.FullName;
+                        string targetFiName = Path.Combine(Path.GetTempPath(), Path.GetFileName(fiName));
+                        FiPublicValues.PathToDelete.Add(targetFiName);
+                        try
                         {
-                            string fiName = fi.FullName;
-                            string targetFiName = Path.Combine(Path.GetTempPath(), Path.GetFileName(fiName));
-                            FiPublicValues.PathToDelete.Add(targetFiName);
                             File.Copy(fiName, targetFiName, true);
                         }
-                    }
-                    catch
-                    {
+                        catch
+                        {
+                        }
                     }
                 }
                 else
@@ -245,7 +246,8 @@ namespace Dranenix
 
         /// <summary>
         /// Fills the palette with one Composant per Item of the study file and switches the view to
-        /// the list. Returns false only when Load fails, and then the prompt grid is shown again.
+        /// the list. Returns false when Load fails or an item cannot be read, and then the prompt
+        /// grid is shown again.
         /// </summary>
         private bool ReadFile(string inXmlFile)
         {
@@ -346,6 +348,7 @@ namespace Dranenix
             catch
             {
                 FiPublicValues.myFiLoger.Message("Erreur lecture XML. Paramètre Invalide.", Logger.ShowType.Show);
+                bRetValue = false;
             }
 
             if (bRetValue)
@@ -475,9 +478,11 @@ namespace Dranenix
             }
             catch
             {
-                // ExternalWB stays assigned after a failed start. A later NavigateSA then takes
-                // the window-activation branch instead of launching.
+                // ExternalWB is released after a failed start, so a later NavigateSA launches
+                // again.
                 System.Windows.MessageBox.Show("Impossible de lancer le programme suivant :\n" + ExternalWB.StartInfo.FileName + "\n\nVeuillez réinstaller l'application.");
+                ExternalWB.Dispose();
+                ExternalWB = null;
             }
         }
 
@@ -713,8 +718,11 @@ namespace Dranenix
                 e.Cancel = true;
 
                 // Ecriture du fichier cookie
-                StringBuilder sbGetData = new StringBuilder((int)datasize);
-                if (InternetGetCookieEx(url, null, sbGetData, ref datasize, INTERNET_COOKIE_HTTPONLY, IntPtr.Zero) && sbGetData.Length > 0)
+                // The call writes the cookie length back into size, so datasize itself is left
+                // as the buffer size for the next link.
+                uint size = datasize;
+                StringBuilder sbGetData = new StringBuilder((int)size);
+                if (InternetGetCookieEx(url, null, sbGetData, ref size, INTERNET_COOKIE_HTTPONLY, IntPtr.Zero) && sbGetData.Length > 0)
                 {
                     cc = sbGetData.ToString();
                 }
@@ -735,6 +743,7 @@ namespace Dranenix
 
                 // Récupération du résultat.
                 int exitCode = pr1.ExitCode;
+                pr1.Close();
                 if (exitCode == 100)
                 {
                     // Raise only queues the request. Revit runs the handler later in a valid API
