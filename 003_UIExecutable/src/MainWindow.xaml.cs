@@ -88,12 +88,13 @@ namespace UIExecutable
                 string cookies = GetCookies();
 
 
-                StringBuilder lpszCookieData = new StringBuilder((int)datasize);
+                uint size = datasize;
+                StringBuilder lpszCookieData = new StringBuilder((int)size);
 
                 // 0x00002000 is INTERNET_COOKIE_HTTPONLY, so HttpOnly cookies are included, which
-                // Document.Cookie does not expose. datasize is passed by ref and keeps the value
-                // written back, which then sizes the buffer on the next link.
-                if ((InternetGetCookieEx(url, null, lpszCookieData, ref datasize, 0x00002000, IntPtr.Zero)) & (lpszCookieData.Length > 0))
+                // Document.Cookie does not expose. The length written back goes to size, so
+                // datasize stays the buffer size for the next link.
+                if ((InternetGetCookieEx(url, null, lpszCookieData, ref size, 0x00002000, IntPtr.Zero)) & (lpszCookieData.Length > 0))
                 {
                     cc = lpszCookieData.ToString();
                 }

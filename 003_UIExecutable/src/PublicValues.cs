@@ -52,9 +52,13 @@ namespace UIExecutable
                 {
                     int L_Int_Speed = 261;
                     WebClient Client = new WebClient();
+                    string sPathTemp = System.IO.Path.GetTempFileName();
                     DateTime StartTime = DateTime.Now;
-                    Client.DownloadFile("http://ajax.googleapis.com/ajax/libs/jquery/1.8.3/jquery.js", System.IO.Path.GetTempFileName());
+                    Client.DownloadFile("http://ajax.googleapis.com/ajax/libs/jquery/1.8.3/jquery.js", sPathTemp);
                     DateTime EndTime = DateTime.Now;
+                    // Only the time counts: the client and the downloaded file are released.
+                    Client.Dispose();
+                    System.IO.File.Delete(sPathTemp);
                     L_Double_Speed[i] = Math.Round((Double)L_Int_Speed / (EndTime - StartTime).TotalSeconds); //calculate kilobytes per second
                 }
                 per = L_Double_Speed.Average();
