@@ -181,7 +181,9 @@ namespace FiDownloader
                         Directory.CreateDirectory(sPathfolder);
                     }
                     // An entry with an empty name would resolve to the folder itself, so only its
-                    // directory is created.
+                    // directory is created. Extract takes sfullName as its base folder, so each
+                    // entry lands in a folder of its own name (Caisson\A.rfa\A.rfa). Composant
+                    // looks for the RFA and the nested zip's folder (Caisson\Sub.zip\) there.
                     if (eTemp.FileName != string.Empty)
                     {
                         eTemp.Extract(sfullName, ExtractExistingFileAction.OverwriteSilently);
