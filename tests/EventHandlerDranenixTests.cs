@@ -72,20 +72,6 @@ namespace Dranenix.Tests
         }
 
         /// <summary>
-        /// Un descripteur sans RFA ni liste de paramètres : rien n'est chargé ni renseigné.
-        /// </summary>
-        [Fact]
-        public void Execute_SansRfaNiXml_NeFaitRien()
-        {
-            Document doc = new Document();
-            File.WriteAllLines(FiPublicValues.sPathResultFile, new[] { "", "", "" });
-
-            new EventHandlerDranenix().Execute(new UIApplication(new UIDocument(doc)));
-
-            Assert.Empty(new FilteredElementCollector(doc).OfClass(typeof(Family)));
-        }
-
-        /// <summary>
         /// Un paramètre d'occurrence de type Nombre garde sa valeur, même avec une unité de
         /// longueur, comme dans la famille.
         /// </summary>

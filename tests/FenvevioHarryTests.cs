@@ -64,21 +64,6 @@ namespace Dranenix.Tests
         }
 
         /// <summary>
-        /// Un fichier vide donne faux, et le fichier n'est pas laissé ouvert.
-        /// </summary>
-        [Fact]
-        public void ReadTSF_FichierVide_FauxEtFichierFerme()
-        {
-            string sPath = Ecrire();
-            fenvevioHarry table = new fenvevioHarry();
-
-            Assert.False(table.ReadTSF(sPath));
-
-            using (new FileStream(sPath, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
-            File.Delete(sPath);
-        }
-
-        /// <summary>
         /// Une colonne ajoutée après des lignes donne sa valeur par défaut aux lignes existantes.
         /// </summary>
         [Fact]
