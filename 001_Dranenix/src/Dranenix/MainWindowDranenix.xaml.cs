@@ -78,7 +78,7 @@ namespace Dranenix
         /// <param name="data">Provider data. The properties of DockablePaneProviderData can be set to specify the UI customization and initial state of this DockablePane when Revit starts and renders the default.</param>
         public void SetupDockablePane(DockablePaneProviderData data)
         {
-            data.FrameworkElement = this as FrameworkElement;
+            data.FrameworkElement = this;
             data.InitialState = new DockablePaneState
             {
                 DockPosition = DockPosition.Right,

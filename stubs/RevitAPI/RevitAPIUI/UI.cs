@@ -207,7 +207,7 @@ namespace Autodesk.Revit.UI
 
     public enum DockPosition
     {
-        Right = 59422,
+        Right = 59421,
         Tabbed = 59424
     }
 

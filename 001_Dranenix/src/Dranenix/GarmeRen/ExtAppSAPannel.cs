@@ -61,15 +61,14 @@ namespace Dranenix.GarmeRen
                 // document and application.
                 _cachedUiCtrApp.ViewActivated += new EventHandler<ViewActivatedEventArgs>(application_ViewActivated);
 
-                Guid sadpguid = FiPublicValues.SAPannelGuid;
                 _cachedDefaultMainPage = new MainWindowPaletteSA(externalEventSA, eventHandlerSAPannel);
-                _cachedPaneId = new DockablePaneId(sadpguid);
+                _cachedPaneId = new DockablePaneId(FiPublicValues.SAPannelGuid);
 
 
                 DockablePaneProviderData currentState = new DockablePaneProviderData();
-                currentState.FrameworkElement = _cachedDefaultMainPage as System.Windows.FrameworkElement;
+                currentState.FrameworkElement = _cachedDefaultMainPage;
                 currentState.InitialState = new DockablePaneState();
-                currentState.InitialState.DockPosition = (DockPosition)59424;
+                currentState.InitialState.DockPosition = DockPosition.Tabbed;
                 currentState.InitialState.TabBehind = DockablePanes.BuiltInDockablePanes.PropertiesPalette;
 
                 // The page itself is passed as the pane provider.
