@@ -38,7 +38,6 @@ namespace Dranenix
 
             // access Revit API objects
             UIDocument uidoc = uiapp.ActiveUIDocument;
-            Application app = uiapp.Application;
             Document doc = uidoc.Document;
             this.m_UiDocument = uidoc;
             this.m_Document = doc;
@@ -84,18 +83,18 @@ namespace Dranenix
                 string familyName = System.IO.Path.GetFileNameWithoutExtension(sPath);
                 FilteredElementCollector fecSymbols = new FilteredElementCollector(m_Document);
                 fecSymbols.OfClass(typeof(FamilySymbol));
-                bool famNameToCompare = false;
-                bool typeNameToCompare = false;
+                bool famNameFound = false;
+                bool typeNameFound = false;
                 foreach (FamilySymbol fs in fecSymbols)
                 {
                     if (fs.Family.Name == familyName)
                     {
-                        famNameToCompare = true;
+                        famNameFound = true;
                         if ((sType == "")
                             | (fs.Name.ToUpper() == sType.ToUpper())
                             )
                         {
-                            typeNameToCompare = true;
+                            typeNameFound = true;
                             activeType = fs;
                             break;
                         }
@@ -104,7 +103,7 @@ namespace Dranenix
 
                 // When the family is present but the requested type is not, only a warning is
                 // shown. activeType stays null, so the file is loaded below.
-                if (famNameToCompare & !typeNameToCompare)
+                if (famNameFound & !typeNameFound)
                 {
                     FiPublicValues.myFiLoger.Message("Le type " + sType + " n'a pas été trouvé dans la description de la famille " + familyName
                         + "\nMettez à jour la famille déjà, présente dans le projet.", 1);
@@ -195,7 +194,6 @@ namespace Dranenix
 
                 FilteredElementCollector col2 = new FilteredElementCollector(doc, doc.ActiveView.Id);
                 IList<Element> existingElementsNewList = col2.ToElements();
-                List<Element> newItems = new List<Element>();
                 ICollection<ElementId> newItemsIds = new List<ElementId>();
 
                 foreach (Element eNewList in existingElementsNewList)
@@ -213,7 +211,6 @@ namespace Dranenix
 
                     if (isFind == false)
                     {
-                        newItems.Add(eNewList);
                         newItemsIds.Add(eNewList.Id);
                     }
                 }
@@ -251,7 +248,6 @@ namespace Dranenix
 
             try
             {
-                Selection uidocument = uiDoc.Selection;
                 ICollection<ElementId> updSelElements = inSelectedIds ?? uiDoc.Selection.GetElementIds();
                 if (updSelElements.Count == 0)
                 {
@@ -261,13 +257,11 @@ namespace Dranenix
                 {
                     int nSelCount = 0;
 
-                    string elementIdStr = "Ids of selected elements in the document are: ";
-
                     foreach (ElementId q in updSelElements)
                     {
                         // Counts only elements whose runtime type is exactly FamilyInstance. Any
                         // other id in the selection is skipped below as well.
-                        if (((Element)uiDoc.Document.GetElement(q)).GetType() == typeof(FamilyInstance))
+                        if (uiDoc.Document.GetElement(q).GetType() == typeof(FamilyInstance))
                         {
                             nSelCount += 1;
                         }
@@ -281,10 +275,9 @@ namespace Dranenix
                     {
                         foreach (ElementId elementId in updSelElements)
                         {
-                            if (((Element)uiDoc.Document.GetElement(elementId)).GetType() == typeof(FamilyInstance))
+                            if (uiDoc.Document.GetElement(elementId).GetType() == typeof(FamilyInstance))
                             {
 
-                                string assemblyDirectory = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
                                 string tempPath = Path.GetTempPath();
 
                                 List<SharedParameter> SharedParameterList = new List<SharedParameter>();
@@ -498,8 +491,7 @@ namespace Dranenix
             }
             catch (Exception ex)
             {
-                var error = ex.Message;
-                TaskDialog.Show("Revit", error);
+                TaskDialog.Show("Revit", ex.Message);
             }
         }
 
@@ -858,84 +850,84 @@ namespace Dranenix
                 // ========== longueur ==========
                 case "M":
                     // Example: 3 m / 0.3048 = 9.8425 ft. For MM, 1000 mm gives 3.2808 ft.
-                    CnvtValue = System.Convert.ToDouble(inValue / 0.3048);
+                    CnvtValue = inValue / 0.3048;
                     break;
                 case "DM":
-                    CnvtValue = System.Convert.ToDouble(inValue / 0.3048 / 10);
+                    CnvtValue = inValue / 0.3048 / 10;
                     break;
                 case "CM":
-                    CnvtValue = System.Convert.ToDouble(inValue / 0.3048 / 100);
+                    CnvtValue = inValue / 0.3048 / 100;
                     break;
                 case "MM":
-                    CnvtValue = System.Convert.ToDouble(inValue / 0.3048 / 1000);
+                    CnvtValue = inValue / 0.3048 / 1000;
                     break;
                 // ========== surface ==========
                 case "M2":
                     // Example: 1 m² / 0.3048² = 10.7639 ft².
-                    CnvtValue = System.Convert.ToDouble(inValue / 0.3048 / 0.3048);
+                    CnvtValue = inValue / 0.3048 / 0.3048;
                     break;
                 // ========== volume ==========
                 case "M3":
-                    CnvtValue = System.Convert.ToDouble(inValue / 0.3048 / 0.3048 / 0.3048);
+                    CnvtValue = inValue / 0.3048 / 0.3048 / 0.3048;
                     break;
                 case "L":
                     // Example: 1 L / 0.3048³ / 1000 = 0.035315 ft³.
-                    CnvtValue = System.Convert.ToDouble(inValue / 0.3048 / 0.3048 / 0.3048 / 1000);
+                    CnvtValue = inValue / 0.3048 / 0.3048 / 0.3048 / 1000;
                     break;
                 // ========== vitesse ==========
                 case "M/S":
-                    CnvtValue = System.Convert.ToDouble(inValue / 0.3048);
+                    CnvtValue = inValue / 0.3048;
                     break;
                 case "KM/H":
-                    CnvtValue = System.Convert.ToDouble(inValue / 0.3048 * 1000 / 3600);
+                    CnvtValue = inValue / 0.3048 * 1000 / 3600;
                     break;
                 // ========== débit ==========
                 case "M3/H":
-                    CnvtValue = System.Convert.ToDouble(inValue / 101.940647731);
+                    CnvtValue = inValue / 101.940647731;
                     break;
                 case "M3/S":
-                    CnvtValue = System.Convert.ToDouble(inValue / 101.940647731 * 3600);
+                    CnvtValue = inValue / 101.940647731 * 3600;
                     break;
                 case "L/H":
-                    CnvtValue = System.Convert.ToDouble(inValue / 101.940647731 / 1000);
+                    CnvtValue = inValue / 101.940647731 / 1000;
                     break;
                 case "L/S":
-                    CnvtValue = System.Convert.ToDouble(inValue / 101.940647731 / 1000 * 3600);
+                    CnvtValue = inValue / 101.940647731 / 1000 * 3600;
                     break;
                 // ========== Puissance ==========
                 case "W":
-                    CnvtValue = System.Convert.ToDouble(inValue * 10.7639104167);
+                    CnvtValue = inValue * 10.7639104167;
                     break;
                 case "KW":
-                    CnvtValue = System.Convert.ToDouble(inValue * 10.7639104167 * 1000);
+                    CnvtValue = inValue * 10.7639104167 * 1000;
                     break;
                 // ========== Tension ==========
                 case "V":
-                    CnvtValue = System.Convert.ToDouble(inValue * 10.7639104167);
+                    CnvtValue = inValue * 10.7639104167;
                     break;
                 // ========== Poids ==========
                 case "KG":
                     // Mass stays in kilograms: 500 G gives 0.5, and 1.5 T gives 1500.
-                    CnvtValue = System.Convert.ToDouble(inValue / 1);
+                    CnvtValue = inValue;
                     break;
                 case "G":
-                    CnvtValue = System.Convert.ToDouble(inValue / 1000);
+                    CnvtValue = inValue / 1000;
                     break;
                 case "T":
-                    CnvtValue = System.Convert.ToDouble(inValue * 1000);
+                    CnvtValue = inValue * 1000;
                     break;
                 // ========== Température ==========
                 case "°C":
                     // Example: 20 °C + 273.15 = 293.15 K. The label "°C" is unchanged by ToUpper,
                     // so it still matches.
-                    CnvtValue = System.Convert.ToDouble(inValue * 1 + 273.15);
+                    CnvtValue = inValue + 273.15;
                     break;
                 case "K":
-                    CnvtValue = System.Convert.ToDouble(inValue * 1);
+                    CnvtValue = inValue;
                     break;
                 // ========== Pression ==========
                 case "PA":
-                    CnvtValue = System.Convert.ToDouble(inValue / 3.2808399);
+                    CnvtValue = inValue / 3.2808399;
                     break;
                 default:
                     // no match, not converted
@@ -1012,8 +1004,7 @@ namespace Dranenix
             switch (para.StorageType)
             {
                 case StorageType.Double:
-                    double dVal = 0.0;
-                    dVal = rVal(inValue);
+                    double dVal = rVal(inValue);
                     // An unknown unit label leaves the parsed number as it is.
                     if (inUnit != "")
                     {
@@ -1147,8 +1138,7 @@ namespace Dranenix
                     switch (parameter.StorageType)
                     {
                         case StorageType.Double:
-                            double dVal = 0.0;
-                            dVal = rVal(inValue);
+                            double dVal = rVal(inValue);
                             if (inUnit != "")
                             {
                                 dVal = ConvertToRevitUnit(dVal, inUnit, parameter.Definition.GetDataType());
