@@ -42,15 +42,15 @@ namespace Dranenix
         /// <summary>
         /// Méthode pour ouvrir une url dans un navigateur Web
         /// </summary>
-        /// <param name="sLienVideo">Url</param>
-        public static void GoToSiteWeb(string sLienVideo)
+        /// <param name="sUrl">Url</param>
+        public static void GoToSiteWeb(string sUrl)
         {
             // Errors are shown in a message box rather than rethrown to the caller.
             try
             {
                 // With .NET Framework defaults, a URL is opened by its registered handler,
                 // normally the default browser.
-                Process.Start(sLienVideo);
+                Process.Start(sUrl);
             }
             catch (Exception e)
             {
@@ -91,9 +91,9 @@ namespace Dranenix
             // Fixed names are added on every call, so repeated calls add duplicates; deleting
             // twice is harmless since failures are ignored.
             PathToDelete.Add(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "Dranenix"));
-            PathToDelete.Add(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "FiCookie"));
+            PathToDelete.Add(sPathCookieFile);
             PathToDelete.Add(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "FiDownloader"));
-            PathToDelete.Add(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "firesultdranenix"));
+            PathToDelete.Add(sPathResultFile);
             PathToDelete.Add(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ParameterList.xml"));
             PathToDelete.Add(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "Fisalog.log"));
 
@@ -179,8 +179,7 @@ namespace Dranenix
         /// </summary>
         public static PushButton AddPushButton(Autodesk.Revit.UI.RibbonPanel ribbonPanel, string sId, string sName, string sPathDLL, string sSpaceName, string sNameIcon, string sToolTip = "")
         {
-            String assemblyPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
-            string pathIcon = System.IO.Path.Combine(assemblyPath, @"Icones\" + sNameIcon);
+            string pathIcon = System.IO.Path.Combine(sPathRepertoireDll, @"Icones\" + sNameIcon);
             if (!File.Exists(pathIcon))
                 throw new System.Exception("erreur 21qs5 " + pathIcon);
             if (!File.Exists(sPathDLL))

@@ -103,11 +103,9 @@ namespace Dranenix
             if (!File.Exists(sPath))
             {
                 // Copie des fichiers vers la racine du répertoire Temp.
-                string locationPath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
-                string fiPath = Path.Combine(locationPath, "Content");
+                string fiPath = Path.Combine(FiPublicValues.sPathRepertoireDll, "Content");
                 DirectoryInfo di = new DirectoryInfo(fiPath);
-                FileInfo[] files = null;
-                files = di.GetFiles("*.*", SearchOption.TopDirectoryOnly);
+                FileInfo[] files = di.GetFiles("*.*", SearchOption.TopDirectoryOnly);
 
                 // Copie des fichhier du content.
                 foreach (FileInfo fi in files)
@@ -132,9 +130,9 @@ namespace Dranenix
                 string url = "https://documents.example/permalink/shared-parameters";
 
                 // Création du fichier COOKIE.
-                StreamWriter process = new StreamWriter(FiPublicValues.sPathCookieFile);
-                process.Write("");
-                process.Close();
+                StreamWriter writer = new StreamWriter(FiPublicValues.sPathCookieFile);
+                writer.Write("");
+                writer.Close();
 
                 // Téléchargement.
                 var pr1 = System.Diagnostics.Process.Start(FiPublicValues.sPathFiDonwloader, url + " " + "DOWNLOAD_ONLY" + " TEST_TXT_FILE");
@@ -155,7 +153,6 @@ namespace Dranenix
                     reader.Close();
 
                     di = new DirectoryInfo(sPathResult);
-                    files = null;
                     files = di.GetFiles("*.*", SearchOption.AllDirectories);
 
                     foreach (FileInfo fi in files)
@@ -209,9 +206,9 @@ namespace Dranenix
                 string response;
 
                 // Création du fichier COOKIE.
-                StreamWriter process = new StreamWriter(FiPublicValues.sPathCookieFile);
-                process.Write("");
-                process.Close();
+                StreamWriter writer = new StreamWriter(FiPublicValues.sPathCookieFile);
+                writer.Write("");
+                writer.Close();
 
                 // Téléchargement.
                 var pr1 = System.Diagnostics.Process.Start(FiPublicValues.sPathFiDonwloader, sURLOfTXT + " " + "DOWNLOAD_ONLY" + " TEST_TXT_FILE");
@@ -372,7 +369,6 @@ namespace Dranenix
         /// </summary>
         private void timer_SABrowser_Tick(object sender, EventArgs e)
         {
-            string firePath = System.IO.Path.Combine(System.Environment.GetEnvironmentVariable("TEMP"), "SABrowserOut.xml.end");
             if (ExternalWB == null)
             {
                 timer_SABrowser.Stop();
@@ -462,8 +458,7 @@ namespace Dranenix
 
             // Le process et son chemin.
             ExternalWB = new System.Diagnostics.Process();
-            string locationPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
-            ExternalWB.StartInfo.FileName = System.IO.Path.Combine(locationPath, "SABrowser.exe");
+            ExternalWB.StartInfo.FileName = System.IO.Path.Combine(FiPublicValues.sPathRepertoireDll, "SABrowser.exe");
 
             ExternalWB.StartInfo.Arguments = TargetURL;
 
@@ -568,11 +563,9 @@ namespace Dranenix
             }
 
             // Supprimer les fichiers temp si besoin.
-            string fiPath = System.IO.Path.Combine(System.Environment.GetEnvironmentVariable("TEMP"), "SABrowserOut.xml");
             string fiPath2 = System.IO.Path.Combine(System.Environment.GetEnvironmentVariable("LOCALAPPDATA"), "temp\\SABrowserOut.last.xml");
 
             // Sous process + navigation.
-            string firePath = System.IO.Path.Combine(System.Environment.GetEnvironmentVariable("TEMP"), "SABrowserOut.xml.end");
             // The URL is used only when no browser is tracked. A running browser is just brought
             // to the front, and TargetURL is not sent to it.
             if (ExternalWB == null)
@@ -596,7 +589,7 @@ namespace Dranenix
             // Cache la palette.
             DockablePane dp = FiPublicValues.m_Application.GetDockablePane(Dranenix.GarmeRen.ExtAppSAPannel._cachedPaneId);
 
-            if (!(dp == null))
+            if (dp != null)
             {
                 dp.Hide();
             }
@@ -607,7 +600,7 @@ namespace Dranenix
             // Affiche la palette.
             DockablePane dp = FiPublicValues.m_Application.GetDockablePane(Dranenix.GarmeRen.ExtAppSAPannel._cachedPaneId);
 
-            if (!(dp == null))
+            if (dp != null)
             {
                 dp.Show();
             }
@@ -692,7 +685,7 @@ namespace Dranenix
 
         private void SetLoading(bool value)
         {
-            if (value == true)
+            if (value)
             {
                 this.Cursor = System.Windows.Input.Cursors.Wait;
             }
@@ -732,9 +725,9 @@ namespace Dranenix
                 }
 
                 // Création du fichier COOKIE.
-                StreamWriter process = new StreamWriter(FiPublicValues.sPathCookieFile);
-                process.Write(cc);
-                process.Close();
+                StreamWriter writer = new StreamWriter(FiPublicValues.sPathCookieFile);
+                writer.Write(cc);
+                writer.Close();
 
                 // Téléchargement.
                 var pr1 = System.Diagnostics.Process.Start(FiPublicValues.sPathFiDonwloader, "\"" + url.Replace("\"", "%22") + "\"");
@@ -894,7 +887,7 @@ namespace Dranenix
 
                 if (System.IO.File.Exists(fiPath2))
                 {
-                    System.Diagnostics.Process process = System.Diagnostics.Process.Start(fiPath2);
+                    System.Diagnostics.Process.Start(fiPath2);
                 }
                 else
                 {

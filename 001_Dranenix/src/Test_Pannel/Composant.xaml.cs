@@ -110,7 +110,7 @@ namespace Test_Pannel
             StreamWriter objWriter;
 
             //String fichier descripteur pour transmettre les infos via les arguments
-            string myTmpFile = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "firesultdranenix");
+            string myTmpFile = FiPublicValues.sPathResultFile;
 
             //Les info requise d'apres le XML
             xmlFenvevioClass xmlRS = xmlItem.GetChild("RfaSource",0);
@@ -188,7 +188,7 @@ namespace Test_Pannel
                         // Holding Ctrl opens the extract folder in Explorer.
                         if (System.Windows.Input.Keyboard.IsKeyDown(Key.LeftCtrl) || (System.Windows.Input.Keyboard.IsKeyDown(Key.RightCtrl)))
                         {
-                            Process p = System.Diagnostics.Process.Start("explorer.exe", "\"" + myPathDir + "\"");
+                            System.Diagnostics.Process.Start("explorer.exe", "\"" + myPathDir + "\"");
                         }
 
                         myPathFileRFA = System.IO.Path.Combine(myPathDir, sMyRFAFileName);
@@ -224,12 +224,12 @@ namespace Test_Pannel
 
                         xmlFenvevioClass xmlPL = xmlItem.GetChild("ParameterList", 0);
 
-                        string myPathFilePARAMEXCP = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ParameterList.xml"); ;
+                        string myPathFilePARAMEXCP = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ParameterList.xml");
                         xmlPL.SaveXMLNode(myPathFilePARAMEXCP);
                         // Holding Ctrl opens the parameter XML with its associated program.
                         if (System.Windows.Input.Keyboard.IsKeyDown(Key.LeftCtrl) || (System.Windows.Input.Keyboard.IsKeyDown(Key.RightCtrl)))
                         {
-                            Process p = System.Diagnostics.Process.Start(myPathFilePARAMEXCP);
+                            System.Diagnostics.Process.Start(myPathFilePARAMEXCP);
                         }
 
 
@@ -281,7 +281,7 @@ namespace Test_Pannel
         {
             StreamWriter objWriter;
 
-            string myTmpFile = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "firesultdranenix");
+            string myTmpFile = FiPublicValues.sPathResultFile;
 
             xmlFenvevioClass xmlPL = xmlItem.GetChild("ParameterList", 0);
 
@@ -291,7 +291,7 @@ namespace Test_Pannel
 
             if (System.Windows.Input.Keyboard.IsKeyDown(Key.LeftCtrl) || (System.Windows.Input.Keyboard.IsKeyDown(Key.RightCtrl)))
             {
-                Process p = System.Diagnostics.Process.Start(myPathFilePARAMEXCP);
+                System.Diagnostics.Process.Start(myPathFilePARAMEXCP);
             }
 
 

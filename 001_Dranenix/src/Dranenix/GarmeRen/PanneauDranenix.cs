@@ -16,7 +16,7 @@ namespace Dranenix.GarmeRen
           ElementSet elements)
         {
             DockablePane dp = FiPublicValues.m_Application.GetDockablePane(new DockablePaneId(FiPublicValues.DranenixGuid));
-            if (!(dp == null))
+            if (dp != null)
             {
                 dp.Show();
             }
