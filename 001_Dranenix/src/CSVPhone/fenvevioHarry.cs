@@ -70,9 +70,7 @@ namespace CSVPhone
 
         public long AddCol(string inColFieldName, string inColDefaultValue = "*UNDEF*")
         {
-            long R = -1;
-
-            R = GetColIndex(inColFieldName);
+            long R = GetColIndex(inColFieldName);
 
             // An existing name returns its index and keeps its default. It returns -1 when all
             // slots are used.

@@ -131,7 +131,7 @@ namespace Dranenix
                 RegistryKeyPermissionCheck.ReadWriteSubTree))
             {
                 FiLog.StaticMessage("Emulation= " + appName + "-" + value + RegistryValueKind.DWord);
-                key.SetValue(appName, (uint)value, RegistryValueKind.DWord);
+                key.SetValue(appName, value, RegistryValueKind.DWord);
             }
         }
     }

@@ -38,8 +38,7 @@ namespace Test_Pannel
                 {
                     xmlIN.LoadXml("<" + inRootItem + ">\n</" + inRootItem + ">");
 
-                    XmlDeclaration xmldecl;
-                    xmldecl = xmlIN.CreateXmlDeclaration("1.0", null, null);
+                    XmlDeclaration xmldecl = xmlIN.CreateXmlDeclaration("1.0", null, null);
                     xmldecl.Encoding = "UTF-8";
 
                     xmlIN.InsertBefore(xmldecl, xmlIN.DocumentElement);
@@ -116,8 +115,7 @@ namespace Test_Pannel
             // Only the save below is guarded. A null or unparsable node here throws to the caller.
             xmlDoc.LoadXml(xmlRootNode.OuterXml);
 
-            XmlDeclaration xmldecl;
-            xmldecl = xmlDoc.CreateXmlDeclaration("1.0", null, null);
+            XmlDeclaration xmldecl = xmlDoc.CreateXmlDeclaration("1.0", null, null);
             xmldecl.Encoding = "UTF-8";
             xmlDoc.InsertBefore(xmldecl, xmlDoc.DocumentElement);
 
@@ -203,7 +201,6 @@ namespace Test_Pannel
 
             if (inNodeIndex >= ChildCount(inNodeName))
             {
-                C = null;
                 throw new Exception("Erreur 001 Index en dehors de la plage\nNode=" + inNodeName + "\nIndex=" + inNodeIndex + "\nMax=" + ChildCount(inNodeName));
             }
 
