@@ -1,4 +1,3 @@
-using FiDownloader;
 using System;
 using System.IO;
 using System.Linq;
@@ -34,7 +33,7 @@ namespace FiDownloader
             // uri principal de téléchargement
             try
             {
-                PublicValues.Uri_Principal = new Uri(e.Args[0].ToString());
+                PublicValues.Uri_Principal = new Uri(e.Args[0]);
                 PublicValues.myFiLoger.Message(PublicValues.Uri_Principal.ToString());
                 
                 // The cookie file must exist; if it is missing or the URL is malformed, the
@@ -60,12 +59,12 @@ namespace FiDownloader
             {
                 // Any later argument containing the keyword, in any case, sets the flag;
                 // "x_download_only" matches too.
-                if (e.Args[i].ToString().ToUpper().Contains("DOWNLOAD_ONLY"))
+                if (e.Args[i].ToUpper().Contains("DOWNLOAD_ONLY"))
                 {
                     // on veut uniqument download le zip et pas faire l'extraction, et creer le fichier resultat qui contient le chariun de connexion
                     PublicValues.bOnly_Download = true;
                 }
-                if (e.Args[i].ToString().ToUpper().Contains("TEST_TXT_FILE"))
+                if (e.Args[i].ToUpper().Contains("TEST_TXT_FILE"))
                 {
                     // on veut uniquement tester avec des fichiers txt à la place des familles
                     PublicValues.bTest_Txt_File = true;

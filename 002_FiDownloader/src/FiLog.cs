@@ -1,4 +1,3 @@
-using FiDownloader;
 using System;
 using System.IO;
 using System.Text;

@@ -1,4 +1,3 @@
-using FiDownloader;
 using DralaliaFamily;
 using Ionic.Zip;
 using Ionic.Zlib;
@@ -31,12 +30,12 @@ namespace FiDownloader
             m_WindowsDownloder = windowDownloader;
 
             string filename = GetFileNameFromURL(m_Url);
-            string f = GetFileNameFromURLWithoutExtnsion(m_Url);
+            string folderName = GetFileNameFromURLWithoutExtnsion(m_Url);
 
             // The extra ".FiZip" extension keeps the downloaded file out of the "*.zip" search
             // that ExtractAll runs later.
             m_sPathZipFile = Path.Combine(Path.GetTempPath(), filename + ".FiZip");
-            m_sPathExtractFolder = Path.Combine(Path.GetTempPath(), f);
+            m_sPathExtractFolder = Path.Combine(Path.GetTempPath(), folderName);
 
             // Both paths are recorded for later deletion before anything is written to them.
             PublicValues.WritePathToDelete(m_sPathZipFile);

@@ -36,8 +36,8 @@ namespace FiDownloader
         private void Window_ContentRendered(object sender, EventArgs e)
         {
             txtRapport.Text += "Debut Telechargement 12";
-            FiZip reseauProxy = new FiZip(new System.Uri(PublicValues.Uri_Principal.ToString()), this);
-            reseauProxy.DownloadFile();
+            FiZip fiZip = new FiZip(new System.Uri(PublicValues.Uri_Principal.ToString()), this);
+            fiZip.DownloadFile();
         }
 
         private void btAnnuler_Click(object sender, RoutedEventArgs e)

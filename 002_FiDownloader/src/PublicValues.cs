@@ -43,7 +43,7 @@ namespace FiDownloader
             Application.Current.Shutdown((int)error);
             // Environment.Exit ends the process at once, so this method never returns to its
             // caller.
-            Environment.Exit((int)error); ;
+            Environment.Exit((int)error);
         }
     }
 }
