@@ -35,7 +35,7 @@ namespace UIExecutable
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            System.Windows.Forms.MessageBox.Show(string.Empty + string.Format("IsINternetAvailable={0}\n", PublicValues.IsInternetAvailable())+string.Format("Internet Spedd en kb/s={0}",PublicValues.GetSpeedInternet()));
+            System.Windows.Forms.MessageBox.Show(string.Format("IsINternetAvailable={0}\n", PublicValues.IsInternetAvailable())+string.Format("Internet Spedd en kb/s={0}",PublicValues.GetSpeedInternet()));
         }
 
         private void Button_Click_1(object sender, RoutedEventArgs e)
@@ -91,10 +91,10 @@ namespace UIExecutable
                 uint size = datasize;
                 StringBuilder lpszCookieData = new StringBuilder((int)size);
 
-                // 0x00002000 is INTERNET_COOKIE_HTTPONLY, so HttpOnly cookies are included, which
-                // Document.Cookie does not expose. The length written back goes to size, so
-                // datasize stays the buffer size for the next link.
-                if ((InternetGetCookieEx(url, null, lpszCookieData, ref size, 0x00002000, IntPtr.Zero)) & (lpszCookieData.Length > 0))
+                // INTERNET_COOKIE_HTTPONLY includes the HttpOnly cookies, which Document.Cookie
+                // does not expose. The length written back goes to size, so datasize stays the
+                // buffer size for the next link.
+                if ((InternetGetCookieEx(url, null, lpszCookieData, ref size, INTERNET_COOKIE_HTTPONLY, IntPtr.Zero)) & (lpszCookieData.Length > 0))
                 {
                     cc = lpszCookieData.ToString();
                 }
@@ -111,7 +111,7 @@ namespace UIExecutable
                 Process extProc = System.Diagnostics.Process.Start(PublicValues.sPathFiDonwloader, QuoteArgument(url));
 
                 // This blocks the UI thread until the downloader exits.
-                extProc.WaitForExit(); // Waits here for the process to exit.
+                extProc.WaitForExit();
                 System.Windows.Forms.MessageBox.Show(extProc.ExitCode.ToString());
 
             }
@@ -155,7 +155,6 @@ namespace UIExecutable
 
         private void Button_Click_2(object sender, RoutedEventArgs e)
         {
-            ;
             webBrowserPrincipale.Navigate("http://www.whatbrowser.org/");
 
         }

@@ -59,7 +59,7 @@ namespace UIExecutable
                     // Only the time counts: the client and the downloaded file are released.
                     Client.Dispose();
                     System.IO.File.Delete(sPathTemp);
-                    L_Double_Speed[i] = Math.Round((Double)L_Int_Speed / (EndTime - StartTime).TotalSeconds); //calculate kilobytes per second
+                    L_Double_Speed[i] = Math.Round(L_Int_Speed / (EndTime - StartTime).TotalSeconds); //calculate kilobytes per second
                 }
                 per = L_Double_Speed.Average();
                 return per;
